@@ -106,7 +106,7 @@ public static class ApiEndpoints
         {
             if (!store.Offers.TryGetValue(order.OfferId, out var offer))
                 return NotFound("offer", order.OfferId);
-            var subscription = new SubscriptionListItem { Id = Guid.NewGuid(), Name = offer.Name, SubscriptionStatus = SubscriptionStatus.Active };
+            var subscription = new SubscriptionListItem { Id = Guid.NewGuid(), Name = offer.Name, SubscriptionStatus = SubscriptionStatus.Active, AutoRenewEnabled = order.AutoRenewEnabled };
             store.Subscriptions[subscription.Id] = subscription;
             return Results.Created($"/v1/Subscriptions/{subscription.Id}", subscription);
         });

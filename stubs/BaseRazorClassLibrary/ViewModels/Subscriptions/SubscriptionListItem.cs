@@ -8,6 +8,7 @@ public class SubscriptionListItem
     public Guid Id { get; set; }
     public string Name { get; set; } = string.Empty;
     public SubscriptionStatus SubscriptionStatus { get; set; } = SubscriptionStatus.Active;
+    public bool AutoRenewEnabled { get; set; }
 }
 
 public class SubscriptionViewModel
