@@ -160,7 +160,7 @@ namespace Generic.RazorClassLibrary.Partials
             BuildFieldLabel(builder, 37, "offer-billing-type", "OfferBillingTypeField", "OfferBillingTypeFieldDescription", true, ValidationFor(() => formModel.BillingType));
             builder.OpenElement(38, "div");
             builder.AddAttribute(39, "class", "col-sm-10 col-md-4");
-            BuildOfferTypeSelect(builder, 40, "offer-billing-type", optionsBuilder =>
+            BuildOfferTypeSelect(builder, 40, "offer-billing-type", formModel.BillingType, value => formModel.BillingType = value, () => formModel.BillingType, optionsBuilder =>
             {
                 foreach (BillingType billingType in BillingType.List())
                 {
@@ -179,7 +179,7 @@ namespace Generic.RazorClassLibrary.Partials
             BuildFieldLabel(builder, 43, "offer-category", "OfferCategoryField", "OfferCategoryFieldDescription", true, ValidationFor(() => formModel.OfferType));
             builder.OpenElement(44, "div");
             builder.AddAttribute(45, "class", "col-sm-10 col-md-4");
-            BuildOfferTypeSelect(builder, 46, "offer-category", optionsBuilder =>
+            BuildOfferTypeSelect(builder, 46, "offer-category", formModel.OfferType, value => formModel.OfferType = value, () => formModel.OfferType, optionsBuilder =>
             {
                 foreach (OfferType offerType in OfferType.List())
                 {
@@ -551,19 +551,19 @@ namespace Generic.RazorClassLibrary.Partials
         }
 
         /// <summary>
-        /// The select's Value, ValueChanged and ValueExpression are always bound to
-        /// formModel.OfferType. Only the options fragment differs between callers.
+        /// The select's Value, ValueChanged and ValueExpression are bound to the model property the
+        /// caller names, with the options fragment for that property.
         /// </summary>
-        private void BuildOfferTypeSelect(RenderTreeBuilder builder, int sequence, string inputId, RenderFragment options)
+        private void BuildOfferTypeSelect<T>(RenderTreeBuilder builder, int sequence, string inputId, T value, Action<T> setValue, Expression<Func<T>> valueExpression, RenderFragment options)
         {
             builder.OpenRegion(sequence);
-            builder.OpenComponent<InputSelect<OfferType>>(0);
+            builder.OpenComponent<InputSelect<T>>(0);
             builder.AddComponentParameter(1, "id", inputId);
             builder.AddComponentParameter(2, "class", "form-select");
             builder.AddComponentParameter(3, "required", true);
-            builder.AddComponentParameter(4, "Value", formModel.OfferType);
-            builder.AddComponentParameter(5, "ValueChanged", EventCallback.Factory.Create<OfferType>(this, value => formModel.OfferType = value));
-            builder.AddComponentParameter(6, "ValueExpression", (Expression<Func<OfferType>>)(() => formModel.OfferType));
+            builder.AddComponentParameter(4, "Value", value);
+            builder.AddComponentParameter(5, "ValueChanged", EventCallback.Factory.Create<T>(this, setValue));
+            builder.AddComponentParameter(6, "ValueExpression", valueExpression);
             builder.AddComponentParameter(7, "ChildContent", options);
             builder.CloseComponent();
             builder.CloseRegion();
@@ -665,6 +665,7 @@ namespace Generic.RazorClassLibrary.Partials
 
         private async Task SaveOffer(string imageFileUrl)
         {
+            formModel.ImageUrl = imageFileUrl;
             HttpResponseMessage response = await genericOfferService.SubmitGenericOfferCreation(formModel, ComponentCancellationToken);
             // A null response or a response without content is treated as a failure and falls
             // through to the generic invalid-form message.
