@@ -1,19 +1,14 @@
 using Bunit;
 using Generic.RazorClassLibrary.Partials;
-using Microsoft.AspNetCore.Components;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Generic.RazorClassLibrary.Tests;
 
-public class ProviderManagementButtonsTests : BunitContext
+public class ProviderManagementButtonsTests : PortalTestContext
 {
     [Fact]
     public void Edit_opens_the_instance_page()
     {
-        Services.AddLocalization();
-        Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().Build());
         var providerId = Guid.NewGuid();
         var instanceId = Guid.NewGuid();
 
@@ -22,7 +17,7 @@ public class ProviderManagementButtonsTests : BunitContext
             .Add(p => p.ProviderInstanceId, instanceId.ToString()));
         cut.Find("button").Click();
 
-        Assert.Equal($"http://localhost/Providers/Generic/{providerId}/Instances/{instanceId}", Services.GetRequiredService<NavigationManager>().Uri);
+        Assert.Equal($"http://localhost/Providers/Generic/{providerId}/Instances/{instanceId}", Uri);
         Assert.Equal("Edit", cut.Find("button").TextContent.Trim());
     }
 }
