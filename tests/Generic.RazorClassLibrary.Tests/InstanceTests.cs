@@ -27,7 +27,7 @@ public class InstanceTests : PortalTestContext
     public async Task Create_instance_posts_alias_currency_logo_and_recipients()
     {
         var cut = FillCreateInstance("Acme");
-        await cut.InvokeAsync(() => cut.FindComponent<BaseRazorClassLibrary.Shared.InputImageFile>().Instance.OnChange.InvokeAsync(Image()));
+        await PickImage(cut, Image());
         cut.Find("form").Submit();
 
         cut.WaitForElement(".success-modal");

@@ -33,9 +33,6 @@ public class OfferTests : PortalTestContext
         return cut;
     }
 
-    private static async Task PickImage(IRenderedComponent<CreateGenericOffer> cut, BaseRazorClassLibrary.Models.ImageFile image)
-        => await cut.InvokeAsync(() => cut.FindComponent<BaseRazorClassLibrary.Shared.InputImageFile>().Instance.OnChange.InvokeAsync(image));
-
     [Fact]
     public async Task Create_offer_uploads_its_image_and_posts_the_offer()
     {

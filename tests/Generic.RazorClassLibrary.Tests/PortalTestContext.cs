@@ -48,6 +48,12 @@ public abstract class PortalTestContext : BunitContext
         return (await response.Content.ReadFromJsonAsync<T>())!;
     }
 
+    /// <summary>
+    /// Hands an image on as the image picker does once the browser has resized it.
+    /// </summary>
+    protected static Task PickImage(IRenderedComponent<IComponent> cut, ImageFile image)
+        => cut.InvokeAsync(() => cut.FindComponent<BaseRazorClassLibrary.Shared.InputImageFile>().Instance.OnChange.InvokeAsync(image));
+
     protected static ImageFile Image(string contentType = "image/png", bool unreadable = false)
         => new("logo.png", $"data:{contentType};base64,iVBORw0=", new TestBrowserFile(contentType, unreadable), contentType);
 

@@ -37,14 +37,14 @@ public class ProviderSectionTests : PortalTestContext
     }
 
     [Fact]
-    public void Customer_section_fills_the_provider_customer()
+    public async Task Customer_section_fills_the_provider_customer()
     {
         var cut = RenderCustomer();
         SetMargin(cut, 0, "Markup", "12");
         cut.Find("input#License").Change(true);
         SetMargin(cut, 1, "Margin", "20");
 
-        Assert.True(cut.InvokeAsync(() => cut.Instance.IsFormValid()).Result);
+        Assert.True(await cut.InvokeAsync(() => cut.Instance.IsFormValid()));
         Assert.Equal((MarginRule.Markup, 12m), (customer.Margin!.MarginRule, customer.Margin.Value));
         var (offerType, margin) = Assert.Single(customer.OfferTypeMargins);
         Assert.Equal(("License", MarginRule.Margin, 20m), (offerType, margin.MarginRule, margin.Value));
