@@ -53,13 +53,10 @@ public class InstanceTests : PortalTestContext
         if (validationMessage is not null)
             Assert.Contains(validationMessage, cut.Find(".validation-message").TextContent);
         else
-            cut.WaitForAssertion(() => Assert.Contains("The provider instance already exists on system level.", Errors(cut.Instance)));
+            cut.WaitForAssertion(() => Assert.Equal("The provider instance already exists on system level.", cut.Find(".error-modal li").TextContent));
         Assert.Single(await Instances());
         Assert.Empty(cut.FindAll(".success-modal"));
     }
-
-    private static List<string> Errors(object page)
-        => (List<string>)page.GetType().GetField("errors", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(page)!;
 
     private async Task<(ProviderInstance Instance, IRenderedComponent<ManageInstance> Page)> RenderManageInstance()
     {
@@ -90,6 +87,17 @@ public class InstanceTests : PortalTestContext
         Assert.Equal("6b1f5a4e-0000-4000-8000-000000000001", saved.InstanceProviderId);
         Assert.Contains("\"BillingCurrency\":\"USD\"", saved.ProviderData);
         Assert.Contains("x@y.z", saved.ProviderData);
+    }
+
+    [Fact]
+    public async Task Manage_instance_shows_why_the_save_failed()
+    {
+        var (_, cut) = await RenderManageInstance();
+        await Post<ProviderInstance>("/v1/Providers/CreateInstance", new { ProviderId, Alias = "Taken", ProviderData = "{}" });
+        cut.Find("#provider-instance-alias").Change("Taken");
+        cut.Find("form").Submit();
+
+        cut.WaitForAssertion(() => Assert.Equal("The provider instance already exists on system level.", cut.Find(".error-modal li").TextContent));
     }
 
     [Fact]

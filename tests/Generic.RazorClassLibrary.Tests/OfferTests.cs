@@ -52,6 +52,17 @@ public class OfferTests : PortalTestContext
     }
 
     [Fact]
+    public async Task Two_open_create_offer_forms_keep_their_own_input()
+    {
+        var first = RenderCreateOffer("P-1");
+        RenderCreateOffer("P-2");
+        first.Find("form").Submit();
+
+        first.WaitForElement(".success-modal");
+        Assert.Equal("P-1", Assert.Single(await Offers()).ProviderOfferId);
+    }
+
+    [Fact]
     public async Task Create_offer_keeps_the_category_when_a_billing_type_is_chosen()
     {
         var cut = RenderCreateOffer();

@@ -341,6 +341,7 @@ namespace Generic.RazorClassLibrary.Pages
             // Closing the error modal only resets the flag, so the form keeps its values for
             // another attempt.
             builder.AddComponentParameter(195, "OnClosed", EventCallback.Factory.Create(this, () => { showErrorMessage = false; }));
+            builder.AddComponentParameter(196, "Errors", errors);
             builder.CloseComponent();
         }
 

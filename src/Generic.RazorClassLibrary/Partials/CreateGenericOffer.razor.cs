@@ -53,7 +53,7 @@ namespace Generic.RazorClassLibrary.Partials
 
         private bool isInitializing = true;
 
-        private static GenericOfferViewModel formModel;
+        private GenericOfferViewModel formModel;
         private ImageFile imageFile;
         private EditContext editContext;
         private string fileError;

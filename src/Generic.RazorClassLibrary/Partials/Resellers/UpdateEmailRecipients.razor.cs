@@ -29,10 +29,10 @@ public partial class UpdateEmailRecipients : ComponentWithCancellationToken
 
     protected override void OnInitialized()
     {
-        editContext = new EditContext(ProviderReseller);
         // Edits go to this deserialized copy, so ProviderReseller changes only after a successful
         // save.
         Reseller.ProviderData = JsonConvert.DeserializeObject<ResellerProviderDataViewModel>(ProviderReseller.ResellerProviderData);
+        editContext = new EditContext(Reseller.ProviderData);
     }
 
 
