@@ -224,7 +224,8 @@ public partial class ManageInstance : ComponentWithCancellationToken
         var resizedImageFile = await browserFile.RequestImageFileAsync(browserFile.ContentType, 1920, 1080);
         var buffer = new byte[resizedImageFile.Size];
         // Reads at most 512000 bytes; a larger resized image makes the stream throw.
-        await resizedImageFile.OpenReadStream(512000).ReadExactlyAsync(buffer);
+        await using var stream = resizedImageFile.OpenReadStream(512000);
+        await stream.ReadExactlyAsync(buffer);
         // For example, a PNG becomes "data:image/png;base64,..." for the preview.
         var imageDataUrl = $"data:{browserFile.ContentType};base64,{Convert.ToBase64String(buffer)}";
         

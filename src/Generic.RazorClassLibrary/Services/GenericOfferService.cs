@@ -59,14 +59,14 @@ namespace Generic.RazorClassLibrary.Services
             var httpClient = _clientFactory.CreateClient("CloudCockpitAPIAuthenticatedClient");
             var requestUrl = "/v1/Offers/upload-generic-offer-image";
 
-            var multipartContent = new MultipartFormDataContent();
+            using var multipartContent = new MultipartFormDataContent();
             // The read limit equals the file size, so files are never cut off; Convert.ToInt32
             // throws for sizes over int.MaxValue.
             var streamContent = new StreamContent(file.File.OpenReadStream(file.File.Size), Convert.ToInt32(file.File.Size));
             streamContent.Headers.Add("Content-Type", file.File.ContentType);
             // The form field must be named imageFile for the backend to bind it.
             multipartContent.Add(streamContent, "imageFile", file.Name);
-            var httpResponse = await httpClient.PostAsync(requestUrl, multipartContent, cancellationToken);
+            using var httpResponse = await httpClient.PostAsync(requestUrl, multipartContent, cancellationToken);
 
             if(httpResponse is not null && httpResponse.Content is not null)
             {

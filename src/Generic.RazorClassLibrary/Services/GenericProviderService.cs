@@ -27,7 +27,7 @@ namespace Generic.RazorClassLibrary.Services
             var httpClient = _clientFactory.CreateClient("CloudCockpitAPIAuthenticatedClient");
             var requestUrl = "/v1/Providers/UploadProviderInstanceImage";
 
-            var multipartContent = new MultipartFormDataContent();
+            using var multipartContent = new MultipartFormDataContent();
             // Reading is capped at the reported size; a larger stream makes the read throw rather
             // than truncate.
             var streamContent = new StreamContent(file.File.OpenReadStream(file.File.Size), Convert.ToInt32(file.File.Size));
