@@ -2,7 +2,6 @@ using Generic.RazorClassLibrary.Services;
 using BaseRazorClassLibrary.Enums;
 using BaseRazorClassLibrary.Models;
 using BaseRazorClassLibrary.Shared;
-using BaseRazorClassLibrary.Shared.Layouts;
 using BaseRazorClassLibrary.Shared.ResourceFiles;
 using BaseRazorClassLibrary.ViewModels;
 using Generic.RazorClassLibrary.Models;
@@ -16,7 +15,6 @@ using System.Net.Http.Json;
 namespace Generic.RazorClassLibrary.Pages;
 
 [Authorize(Roles="csp")]
-[Layout(typeof(PrivateLayout))]
 [Route("/Providers/Generic/{ProviderId}/Instances/{ProviderInstanceId}")]
 public partial class ManageInstance : ComponentWithCancellationToken
 {
