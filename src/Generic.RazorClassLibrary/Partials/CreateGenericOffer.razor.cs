@@ -705,8 +705,7 @@ namespace Generic.RazorClassLibrary.Partials
         {
             try
             {
-                string imageFileUrl = await genericOfferService.UploadOfferImage(imageFile, ComponentCancellationToken);
-                return imageFileUrl;
+                return await genericOfferService.UploadOfferImage(imageFile, ComponentCancellationToken);
             }
             catch (ApiErrorException e)
             {

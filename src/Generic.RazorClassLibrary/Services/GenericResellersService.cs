@@ -19,7 +19,7 @@ namespace Generic.RazorClassLibrary.Services
         {
             var httpClient = _clientFactory.CreateClient("CloudCockpitAPIAuthenticatedClient");
             var requestUrl = ResellersEndpoints.UpdateEmailRecipients(resellerId, providerInstanceId);
-            return await httpClient.PatchAsJsonAsync(requestUrl, (object)emailRecipients, cancellationToken);
+            return await httpClient.PatchAsJsonAsync(requestUrl, emailRecipients, cancellationToken);
         }
     }
 }
